@@ -154,7 +154,7 @@ public class WallPopulator : MonoBehaviour
                         break;
                     }
                     float weight = .5f/(float)offset;
-                    int step_i = StepsBefore(i);
+                    int step_i = StepsBefore(offset);
                     if(steps[step_i]!=null){
                         avgX += steps[step_i].center.x * weight;
                         avgWidth += steps[step_i].center.y * weight;
