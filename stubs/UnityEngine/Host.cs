@@ -69,7 +69,14 @@ namespace UnityEngine
         static void EnterTriggers()
         {
             List<Collider> colliders = new List<Collider>(Physics.Colliders(~0));
-            List<Collider> bodies = colliders.FindAll(c => !c.isTrigger && c.attachedRigidbody != null);
+            List<(Collider collider, Vector3 min, Vector3 max)> bodies = new List<(Collider, Vector3, Vector3)>();
+            foreach (Collider body in colliders)
+            {
+                if (!body.isTrigger && body.attachedRigidbody != null && Physics.WorldBox(body, out Vector3 min, out Vector3 max))
+                {
+                    bodies.Add((body, min, max));
+                }
+            }
             HashSet<(Collider, Collider)> overlapping = new HashSet<(Collider, Collider)>();
             foreach (Collider trigger in colliders)
             {
@@ -77,10 +84,9 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                foreach (Collider body in bodies)
+                foreach ((Collider body, Vector3 bodyMin, Vector3 bodyMax) in bodies)
                 {
-                    if (Physics.WorldBox(body, out Vector3 bodyMin, out Vector3 bodyMax)
-                        && min.x <= bodyMax.x && bodyMin.x <= max.x
+                    if (min.x <= bodyMax.x && bodyMin.x <= max.x
                         && min.y <= bodyMax.y && bodyMin.y <= max.y
                         && min.z <= bodyMax.z && bodyMin.z <= max.z)
                     {

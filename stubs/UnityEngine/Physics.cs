@@ -20,8 +20,8 @@ namespace UnityEngine
             boundsMin = boundsMax = vertices[0];
             foreach (Vector3 p in vertices)
             {
-                boundsMin = new Vector3(Math.Min(boundsMin.x, p.x), Math.Min(boundsMin.y, p.y), Math.Min(boundsMin.z, p.z));
-                boundsMax = new Vector3(Math.Max(boundsMax.x, p.x), Math.Max(boundsMax.y, p.y), Math.Max(boundsMax.z, p.z));
+                boundsMin = Vector3.Min(boundsMin, p);
+                boundsMax = Vector3.Max(boundsMax, p);
             }
         }
 
@@ -225,8 +225,8 @@ namespace UnityEngine
             for (int i = 1; i < 8; i++)
             {
                 Vector3 p = collider.transform.TransformPoint(new Vector3((i & 1) == 0 ? a.x : b.x, (i & 2) == 0 ? a.y : b.y, (i & 4) == 0 ? a.z : b.z));
-                min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
-                max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
+                min = Vector3.Min(min, p);
+                max = Vector3.Max(max, p);
             }
             return shaped;
         }
