@@ -28,7 +28,8 @@ public class SpeedPowerup : MonoBehaviour
                 aus.clip = audioSet.randomClip;
                 aus.enabled = true;
                 aus.Play();
-                // The AudioSource on this object is switched off 0.1 s after the clip ends.
+                // The AudioSource on this object is switched off 0.1 s after the last clip ends.
+                StopAllCoroutines();
                 StartCoroutine(DisableAudio(aus, aus.clip.length + 0.1f));
             }
         }

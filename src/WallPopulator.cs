@@ -110,9 +110,10 @@ public class WallPopulator : MonoBehaviour
     [ContextMenu("Generate")]
     private void Generate()
     {
-        // Each call continues from the previous step's center, so this reset does not rebuild the
-        // course.
-        lastReachedZ = startZ;
+        // The first call starts at startZ; each later call continues from the previous step.
+        if(!firstHappened){
+            lastReachedZ = startZ;
+        }
         while (lastReachedZ<reachUntil)
         {
             Vector3 center = Vector3.zero;
@@ -148,7 +149,7 @@ public class WallPopulator : MonoBehaviour
                 // The new value has weight 1 and stored steps have .5/offset for up to five. With
                 // all five present the total weight is about 2.14.
                 float totalWeight = 1f;
-                for(int i=nextIndex-1; i>=0; i--){
+                for(int i=nextIndex-1; i>=nextIndex-5; i--){
                     int offset = nextIndex-i;
                     if(offset>5){
                         break;

@@ -76,4 +76,36 @@ public class CourseTests : Scene
             Assert.InRange(course.steps[i].center.x, -10000f, 10000f);
         }
     }
+
+    [Fact]
+    public void StepsMadeOneAFrameKeepVaryingAndAreSmoothedAcrossTheRing()
+    {
+        WallPopulator ring = Course(world);
+        ring.lastReachedZ = 5900;
+        Host.PlayFrame(.1f);
+        Assert.Equal(18, ring.steps.Length);
+        float minWidth = float.MaxValue;
+        float maxWidth = float.MinValue;
+        for (int i = 0; i < 60 || ring.nextIndex != 0; i++)
+        {
+            world.maxZReached += 10;
+            Host.PlayFrame(.1f);
+            float width = ring.steps[(ring.nextIndex + 17) % 18].center.y;
+            if (i >= 20)
+            {
+                minWidth = Mathf.Min(minWidth, width);
+                maxWidth = Mathf.Max(maxWidth, width);
+            }
+        }
+        Assert.True(maxWidth - minWidth > 1f);
+
+        // The step made in slot 0 is smoothed with the five at the ring's end.
+        for (int i = 13; i < 18; i++)
+        {
+            ring.steps[i].center.y = 100000;
+        }
+        world.maxZReached += 10;
+        Host.PlayFrame(.1f);
+        Assert.True(ring.steps[0].center.y > ring.maxWidth);
+    }
 }

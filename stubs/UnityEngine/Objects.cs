@@ -234,6 +234,11 @@ namespace UnityEngine
             }
         }
 
+        public void StopAllCoroutines()
+        {
+            routines = new List<(IEnumerator, float)>();
+        }
+
         internal void ResumeCoroutines()
         {
             List<(IEnumerator routine, float wake)> waiting = routines;
