@@ -151,9 +151,6 @@ public class WallPopulator : MonoBehaviour
                 float totalWeight = 1f;
                 for(int i=nextIndex-1; i>=nextIndex-5; i--){
                     int offset = nextIndex-i;
-                    if(offset>5){
-                        break;
-                    }
                     float weight = .5f/(float)offset;
                     int step_i = StepsBefore(offset);
                     if(steps[step_i]!=null){
