@@ -151,7 +151,7 @@ public class WallPopulator : MonoBehaviour
                 float totalWeight = 1f;
                 for(int i=nextIndex-1; i>=nextIndex-5; i--){
                     int offset = nextIndex-i;
-                    float weight = .5f/(float)offset;
+                    float weight = .5f/offset;
                     int step_i = StepsBefore(offset);
                     if(steps[step_i]!=null){
                         avgX += steps[step_i].center.x * weight;
@@ -164,9 +164,9 @@ public class WallPopulator : MonoBehaviour
 
                 // The sine and cosine waves (periods 600, 875 and 123 units) are added after
                 // averaging, so they are not smoothed away.
-                center.x += offsetFactor*30f*Mathf.Sin( center.z/600f*3.1415927f*2f + perlinSeed );
-                center.x += offsetFactor*20f*Mathf.Cos( center.z/875f*3.1415927f*2f + perlinSeed );
-                center.x += offsetFactor*10f*Mathf.Sin( center.z/123f*3.1415927f*2f + perlinSeed );
+                center.x += offsetFactor*30f*Mathf.Sin( center.z/600f*Mathf.PI*2f + perlinSeed );
+                center.x += offsetFactor*20f*Mathf.Cos( center.z/875f*Mathf.PI*2f + perlinSeed );
+                center.x += offsetFactor*10f*Mathf.Sin( center.z/123f*Mathf.PI*2f + perlinSeed );
             }
 
             if(steps[nextIndex]==null){
@@ -214,30 +214,29 @@ public class WallPopulator : MonoBehaviour
             }
 
             // Each side marker faces its predecessor, ignoring height.
-            steps[nextIndex].leftMarker.rotation = FlatLookRot(nextLeft, leftMargin);;
+            steps[nextIndex].leftMarker.rotation = FlatLookRot(nextLeft, leftMargin);
             steps[nextIndex].rightMarker.rotation = FlatLookRot(nextRight, rightMargin);
 
             BoxCollider col = steps[nextIndex].leftMarker.GetComponent<BoxCollider>();
             Vector3 size = col.size;
-            Vector3 cneter = col.center;
+            Vector3 colliderCenter = col.center;
             // Stretch the collider from the marker back to the previous one, centered at half
             // length, so the edge colliders meet without gaps.
             size.z = FlatDist(nextLeft, leftMargin);
-            cneter.z = size.z*.5f;
+            colliderCenter.z = size.z*.5f;
             col.size = size;
-            col.center = cneter;
+            col.center = colliderCenter;
 
             col = steps[nextIndex].rightMarker.GetComponent<BoxCollider>();
             size = col.size;
-            cneter = col.center;
+            colliderCenter = col.center;
             size.z = FlatDist(nextRight, rightMargin);
-            cneter.z = size.z*.5f;
+            colliderCenter.z = size.z*.5f;
             col.size = size;
-            col.center = cneter;
+            col.center = colliderCenter;
 
             // The finish line is placed only once, at the first step reaching finalReach.
             if(center.z>=finalReach&&(!finishLineMade)){
-                Vector3 pos = RaycastGround(center);
                 finishLine.position = centerCorrected;
                 finishLine.gameObject.SetActive(true);
                 finishLineMade = true;
@@ -269,7 +268,7 @@ public class WallPopulator : MonoBehaviour
             nextWallPrefabIndex = (nextWallPrefabIndex+1)%wallPrefabPoolSize;
             // t = i/(walls-1) puts the first and last wall on p1 and p2, so walls must be at least
             // 2. The noise jitters up to 20 in x and 10 in z, and the offset sinks the wall.
-            w.position = Vector3.Lerp(p1,p2,(float)i/(float)(walls-1)) + Vector3.Scale(UnityEngine.Random.insideUnitSphere,noise) + offset;
+            w.position = Vector3.Lerp(p1,p2,(float)i/(walls-1)) + Vector3.Scale(UnityEngine.Random.insideUnitSphere,noise) + offset;
             w.rotation = Quaternion.Euler( RandomDiff(0,30), UnityEngine.Random.Range(0f,360f), RandomDiff(0f,30f) );
             w.localScale = Vector3.one * UnityEngine.Random.Range(2f,10f);
             w.gameObject.SetActive(true);
