@@ -114,8 +114,7 @@ public class GroundGenerator : MonoBehaviour
             for (int x = 0; x < gridX; x++)
             {
                 // Pick a random diagonal for each cell.
-                bool a = Random.value < 0.5f;
-                if (a)
+                if (Random.value < 0.5f)
                 {
                     // 0 1
                     // 2 5
@@ -253,7 +252,7 @@ public class GroundGenerator : MonoBehaviour
 
     Vector2 UVAt(int x, int z)
     {
-        return new Vector2((float)x / (float)gridX, (float)z / (float)gridZ);
+        return new Vector2((float)x / gridX, (float)z / gridZ);
     }
 
     Vector3 VertAt(int x, int z, Vector3 origin)
