@@ -31,11 +31,11 @@ public struct HSBColor
 
 	public HSBColor( Color col )
 	{
-		HSBColor hSBColor = HSBColor.FromColor( col );
-		this.h = hSBColor.h;
-		this.s = hSBColor.s;
-		this.b = hSBColor.b;
-		this.a = hSBColor.a;
+		HSBColor hsbColor = HSBColor.FromColor( col );
+		this.h = hsbColor.h;
+		this.s = hsbColor.s;
+		this.b = hsbColor.b;
+		this.a = hsbColor.a;
 	}
 
 	public static HSBColor FromColor( Color color )
@@ -90,7 +90,7 @@ public struct HSBColor
 		}
 
 		result.h *= 1f / 360f;
-		result.s = (dif / max) * 1f;
+		result.s = dif / max;
 		result.b = max;
 
 		return result;
